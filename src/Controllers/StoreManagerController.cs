@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.Mvc;
 using RazorApp.Models;
 using RazorApp.ViewModels;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 
 namespace RazorApp.Controllers
 {
@@ -84,6 +84,7 @@ namespace RazorApp.Controllers
                     db.Albums.Add(album);
                     db.SaveChanges();
                     ViewBag.Message = string.Format("Album {0} has been inserted successfully. Use the window to add more albums.", album.Title);
+                    ModelState.Clear();
                     return PartialView("CreateAlbum", new Album()
                     {
                         AlbumArtUrl = string.Empty,

@@ -50,7 +50,7 @@ namespace RazorApp.Helper
         public static MvcHtmlString CoolValidationSummary(this HtmlHelper htmlHelper)
         {
             // Without a model, nothing renders, even when there are model errors.
-            if (htmlHelper.ViewData.Model != null)
+            if (htmlHelper.ViewData.Model != null && !htmlHelper.ViewData.ModelState.IsValid)
             {
                 var _validationSummary = System.Web.Mvc.Html.ValidationExtensions.ValidationSummary(htmlHelper, false);
                 var _end = new TagBuilder("div");

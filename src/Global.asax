@@ -1,0 +1,1 @@
+<%@ Application Inherits="RazorApp.MvcApplication" Language="C#" %>
