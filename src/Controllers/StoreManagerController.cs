@@ -59,7 +59,7 @@ namespace RazorApp.Controllers
 
         public ViewResult Details(int id)
         {
-            Album album = db.Albums.Find(id);
+            Album album = db.Albums.Find(id) ?? throw new HttpException(404, "Not found");
             return View(album);
         }
 
@@ -102,7 +102,7 @@ namespace RazorApp.Controllers
 
         public ActionResult EditAlbum(int id)
         {
-            Album album = db.Albums.Find(id);
+            Album album = db.Albums.Find(id) ?? throw new HttpException(404, "Not found");
             ViewBag.Message = "";
             ViewBag.GenreId = new SelectList(db.Genres, "GenreId", "Name", album.GenreId);
             ViewBag.ArtistId = new SelectList(db.Artists, "ArtistId", "Name", album.ArtistId);
@@ -133,7 +133,7 @@ namespace RazorApp.Controllers
         [HttpPost]
         public PartialViewResult DoDeleteAlbum(int id)
         {
-            Album album = db.Albums.Find(id);
+            Album album = db.Albums.Find(id) ?? throw new HttpException(404, "Not found");
             db.Albums.Remove(album);
             db.SaveChanges();
             ViewBag.Message = string.Format("Album {0} deleted Successfully. Click OK to reload the Grid.", album.Title);
@@ -158,7 +158,7 @@ namespace RazorApp.Controllers
         [HttpPut]
         public JsonResult GenreList(int Id, Genre UpdatedGenre)
         {
-            Genre OldGenre = db.Genres.Where(x => x.GenreId == Id).FirstOrDefault();
+            Genre OldGenre = db.Genres.Where(x => x.GenreId == Id).FirstOrDefault() ?? throw new HttpException(404, "Not found");
             OldGenre.Name = UpdatedGenre.Name;
             OldGenre.Description = UpdatedGenre.Description;
             
@@ -183,7 +183,7 @@ namespace RazorApp.Controllers
         public JsonResult GenreList(int Id)
         {
             
-            Genre DeletedGenre = db.Genres.Where(x => x.GenreId == Id).FirstOrDefault();
+            Genre DeletedGenre = db.Genres.Where(x => x.GenreId == Id).FirstOrDefault() ?? throw new HttpException(404, "Not found");
             db.Genres.Remove(DeletedGenre);
             db.SaveChanges();
 
