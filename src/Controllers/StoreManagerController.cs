@@ -38,21 +38,19 @@ namespace RazorApp.Controllers
             if (Criteria.SearchGenreId.HasValue && Criteria.SearchGenreId.Value != -1) query = query.Where(x => x.GenreId == Criteria.SearchGenreId.Value);
             if (Criteria.SearchArtistId.HasValue && Criteria.SearchArtistId.Value != -1) query = query.Where(x => x.ArtistId == Criteria.SearchArtistId.Value);
             if (!string.IsNullOrEmpty(Criteria.SearchTitle)) query = query.Where(x => x.Title.ToLower().Contains(Criteria.SearchTitle.ToLower()));
-            var y = query.ToList();
+            var albums = query.ToList();
 
-            var lt = new 
+            var result = new 
             {
-                noOfPages = Math.Ceiling((double)y.Count() / 10),
-                noOfResult = y.Count(),
-                Data = y.Select(x => new { id = x.AlbumId, elements = new string[] { x.Genre.Name, x.Artist.Name, x.Title, x.Price.ToString() } }),
+                noOfPages = Math.Ceiling((double)albums.Count() / 10),
+                noOfResult = albums.Count(),
+                Data = albums.Select(x => new { id = x.AlbumId, elements = new string[] { x.Genre.Name, x.Artist.Name, x.Title, x.Price.ToString() } }),
             };
 
-            var jr = new JsonResult()
+            return new JsonResult()
             {
-               Data = lt
+               Data = result
             };
-
-            return jr;
         }
         //
         // GET: /StoreManager/Details/5
@@ -151,8 +149,8 @@ namespace RazorApp.Controllers
             }
             else
             {
-                var y = db.Genres.Select(x => new { id = x.GenreId, GenreId = x.GenreId, Name = x.Name, Description = x.Description }).ToList();
-                return Json(y, JsonRequestBehavior.AllowGet);
+                var genres = db.Genres.Select(x => new { id = x.GenreId, GenreId = x.GenreId, Name = x.Name, Description = x.Description }).ToList();
+                return Json(genres, JsonRequestBehavior.AllowGet);
             }
         }
         [HttpPut]
