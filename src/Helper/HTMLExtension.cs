@@ -52,12 +52,12 @@ namespace RazorApp.Helper
             // Without a model, nothing renders, even when there are model errors.
             if (htmlHelper.ViewData.Model != null && !htmlHelper.ViewData.ModelState.IsValid)
             {
-                var _validationSummary = System.Web.Mvc.Html.ValidationExtensions.ValidationSummary(htmlHelper, false);
-                var _end = new TagBuilder("div");
-                _end.MergeAttribute("style", "float: left; margin-right: .3em;");
-                _end.AddCssClass("ui-icon ui-icon-alert");
-                _end.InnerHtml = "<strong>Please correct these Errors:</strong>" + _validationSummary.ToHtmlString();
-                return new MvcHtmlString(_end.ToString());
+                var _validationSummary = htmlHelper.ValidationSummary(false);
+                var _alert = new TagBuilder("div");
+                _alert.MergeAttribute("style", "float: left; margin-right: .3em;");
+                _alert.AddCssClass("ui-icon ui-icon-alert");
+                _alert.InnerHtml = "<strong>Please correct these Errors:</strong>" + _validationSummary.ToHtmlString();
+                return new MvcHtmlString(_alert.ToString());
             }
             else
                 return new MvcHtmlString("");
